@@ -1,0 +1,9 @@
+CREATE TABLE Empresa (
+   EmpresaId BIGINT NOT NULL PRIMARY KEY,
+   EmpresaRUC NUMERIC(12) NOT NULL
+);
+
+CREATE TABLE Parametros (
+   ParametroCode VARCHAR(40) NOT NULL PRIMARY KEY,
+   ParametroValor VARCHAR(1000) NOT NULL
+);
