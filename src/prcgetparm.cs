@@ -64,8 +64,8 @@ namespace GeneXus.Programs {
       }
 
       /// <summary>
-      /// The lookup runs later on the thread pool. The out value is read from this instance's field
-      /// right away, not from the queued object.
+      /// The lookup runs later on the thread pool. The out value is read from the queued object
+      /// right away: the empty string it was reset to, unless its lookup has already run.
       /// </summary>
       public void executeSubmit( string aP0_parametroCode ,
                                  out string aP1_ParametroValor )
@@ -77,7 +77,7 @@ namespace GeneXus.Programs {
          objprcgetparm.context.SetSubmitInitialConfig(context);
          objprcgetparm.initialize();
          System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback( executePrivateCatch ), objprcgetparm);
-         aP1_ParametroValor=this.AV9ParametroValor;
+         aP1_ParametroValor=objprcgetparm.AV9ParametroValor;
       }
 
       private void executePrivateCatch( Object stateInfo )
@@ -89,9 +89,9 @@ namespace GeneXus.Programs {
          catch ( Exception e )
          {
             GeneXus.Utils.GXUtil.SaveToEventLog("Design", e);
-            // The exception is logged and then rethrown on the pool thread, where no caller
-            // catches it.
-            throw e ;
+            // The exception is logged and written to the console. It is not rethrown: on the pool
+            // thread no caller catches it, and it would end the process.
+            Console.WriteLine(e.ToString());
          }
       }
 

@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
+using System.Threading;
 using System.Threading.Tasks;
 using GeneXus.Programs;
 using Microsoft.Data.Sqlite;
@@ -78,6 +79,15 @@ public class SobreseeTests
       new prcgetparm().execute( "BASEURL", out string value );
       Assert.Equal( "/app/", value );
       Assert.Equal( "", new prcgetparm().executeUdp( "NOSUCHCODE" ) );
+      // A submitted lookup that fails is written out, and this process goes on.
+      TextWriter console = Console.Out;
+      StringWriter output = new StringWriter();
+      Console.SetOut( output );
+      GeneXus.Configuration.Config.ConfigFileName = Settings( false );
+      new prcgetparm().executeSubmit( "BASEURL", out value );
+      bool written = SpinWait.SpinUntil( ( ) => output.ToString().Contains( "no such table" ), TimeSpan.FromSeconds( 10 ) );
+      Console.SetOut( console );
+      Assert.True( written );
    }
 
    [Fact]
