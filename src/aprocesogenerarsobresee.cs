@@ -238,7 +238,6 @@ namespace GeneXus.Programs {
 
       public override void initialize( )
       {
-         scmdbuf = "";
          // These one-element arrays are the row buffers that getResults fills for cursor 0. They
          // must exist before the provider is built around them.
          P003J2_A169EmpresaRUC = new long[1] ;
@@ -263,7 +262,6 @@ namespace GeneXus.Programs {
       private long A169EmpresaRUC ;
       private long A1EmpresaId ;
       private long AV12EmpresaId ;
-      private string scmdbuf ;
       private string GXt_char1 ;
       private string AV21FechaAltaStr ;
       private string AV20Parameters ;

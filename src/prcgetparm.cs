@@ -139,7 +139,6 @@ namespace GeneXus.Programs {
 
       public override void initialize( )
       {
-         scmdbuf = "";
          // These are the buffers that getResults writes into. They must be allocated before the
          // DataStoreProvider is created.
          P000G2_A162ParametroCode = new string[] {""} ;
@@ -158,7 +157,6 @@ namespace GeneXus.Programs {
       }
 
       private short AV12GXLvl1 ;
-      private string scmdbuf ;
       private string AV8parametroCode ;
       private string AV9ParametroValor ;
       private string A162ParametroCode ;
