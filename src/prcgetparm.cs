@@ -59,7 +59,6 @@ namespace GeneXus.Programs {
          this.AV9ParametroValor = "" ;
          initialize();
          executePrivate();
-         aP1_ParametroValor=this.AV9ParametroValor;
          return AV9ParametroValor ;
       }
 
@@ -165,7 +164,6 @@ namespace GeneXus.Programs {
       private IDataStoreProvider pr_default ;
       private string[] P000G2_A162ParametroCode ;
       private string[] P000G2_A163ParametroValor ;
-      private string aP1_ParametroValor ;
    }
 
    public class prcgetparm__default : DataStoreHelperBase, IDataStoreHelper
