@@ -28,12 +28,10 @@ namespace GeneXus.Programs {
             long aP0_EmpresaRUC;
             string aP1_FechaAltaStr;
             long aP2_FECabId;
-            string[] argsToParse = args;
-            int numArgs = argsToParse.Length;
 
-            for ( int i = 0 ; i < numArgs ; i++ )
+            for ( int i = 0 ; i < args.Length ; i++ )
             {
-               arg = argsToParse[i];
+               arg = args[i];
                // "\config:" arguments are taken out before positional parsing so they never shift
                // the RUC, date and header positions. Substring(8) drops the 8-character prefix and
                // keeps the config file name.
