@@ -56,7 +56,7 @@ namespace GeneXus.Programs {
             }
             else
             {
-               aP0_EmpresaRUC = (long)0;
+               aP0_EmpresaRUC = 0;
             }
             if ( args.Length > 1 )
             {
@@ -72,7 +72,7 @@ namespace GeneXus.Programs {
             }
             else
             {
-               aP2_FECabId = (long)0;
+               aP2_FECabId = 0;
             }
             new aprocesogenerarsobresee().execute(aP0_EmpresaRUC, aP1_FechaAltaStr, aP2_FECabId);
             // The exit code is 0 when execute returns and 1 when any exception escapes.
@@ -100,7 +100,7 @@ namespace GeneXus.Programs {
          }
          else
          {
-            aP0_EmpresaRUC = (long)0;
+            aP0_EmpresaRUC = 0;
          }
          if ( args.Length > 1 )
          {
@@ -116,7 +116,7 @@ namespace GeneXus.Programs {
          }
          else
          {
-            aP2_FECabId = (long)0;
+            aP2_FECabId = 0;
          }
          execute(aP0_EmpresaRUC, aP1_FechaAltaStr, aP2_FECabId);
       }
