@@ -108,7 +108,7 @@ namespace GeneXus.Programs {
             AV12GXLvl1 = 1;
             AV9ParametroValor = A163ParametroValor;
             /* Exiting from a For First loop. */
-            if (true) break;
+            break;
          }
          pr_default.close(0);
          // A missing code returns an empty string rather than raising an error, so callers cannot
